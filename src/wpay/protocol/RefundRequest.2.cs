@@ -4,9 +4,7 @@ using com.sprite.fenrelio.data;
 
 namespace com.sprite.fenrelio.wpay.protocol
 {
-    [Serializable]
-    [XmlRoot("data")]
-    public class RefundRequest : BasicRequest
+    public partial class RefundRequest
     {
 
         private String transSequence;

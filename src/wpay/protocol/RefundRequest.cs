@@ -6,7 +6,7 @@ namespace com.sprite.fenrelio.wpay.protocol
 {
     [Serializable]
     [XmlRoot("data")]
-    public class RefundRequest : BasicRequest
+    public partial class RefundRequest : BasicRequest
     {
         private String oriReqseq;
         [XmlElement("ori_seq")]
@@ -21,20 +21,6 @@ namespace com.sprite.fenrelio.wpay.protocol
         {
             get { return this.totalFee; }
             set { this.totalFee = value; }
-        }
-        private String refundFee;
-        [XmlElement("refund_fee")]
-        public String RefundFee
-        {
-            get { return this.refundFee; }
-            set { this.refundFee = value; }
-        }
-        private String transSequence;
-        [XmlElement("trans_seq")]
-        public String TransSequence
-        {
-            get { return this.transSequence; }
-            set { this.transSequence = value; }
         }
     }
 }
