@@ -119,8 +119,8 @@ namespace stubs
             {
                 res.Add(new XElement("result", "N"), new XElement("code", r.Code), new XElement("msg", r.Message));
             }
-            Console.WriteLine("{0:HH:mm:ss} {1} {2} {3}: result {4} {5}", DateTime.Now, path, type, account,
-                Field(res, "result"), Field(res, "status") + Field(res, "code"));
+            Console.WriteLine("{0:HH:mm:ss} {1} {2} {3}: result {4} status {5} code {6}", DateTime.Now, path, type, account,
+                Field(res, "result"), Field(res, "status"), Field(res, "code"));
             string timestamp = DateTime.Now.ToString("yyyyMMddHHmmss");
             string data = Aes(dsn.Substring(0, 16), res.ToString(SaveOptions.DisableFormatting), true);
             return "<response><timestamp>" + timestamp + "</timestamp><data>" + data + "</data><signature>"
