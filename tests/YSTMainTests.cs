@@ -57,6 +57,11 @@ public class YSTMainTests
             + "<trans_seq>" + transSeq + "</trans_seq><refund_fee>" + fee + "</refund_fee><reason>returned</reason></data>";
     }
 
+    static string Query(string type, string oriSeq)
+    {
+        return "<data><request_type>" + type + "</request_type><account>shop1</account><ori_seq>" + oriSeq + "</ori_seq></data>";
+    }
+
     [Fact]
     public void BarcodePayOnEachChannel()
     {
@@ -92,8 +97,7 @@ public class YSTMainTests
     {
         string reqSeq = Seq(), result;
         main.YSTWeixinPay(Pay("scan_pay_request", reqSeq, 1200), out result);
-        string query = "<data><request_type>query_pay_request</request_type><account>shop1</account><ori_seq>" + reqSeq + "</ori_seq></data>";
-        Assert.Equal(1, main.YSTWeixinPay(query, out string queried));
+        Assert.Equal(1, main.YSTWeixinPay(Query("query_pay_request", reqSeq), out string queried));
         Assert.Equal(Node(result, "trans_seq"), Node(queried, "trans_seq"));
         Assert.Equal("1200", Node(queried, "total_fee"));
         Assert.True(main.isSuccess(queried));
@@ -118,8 +122,7 @@ public class YSTMainTests
     {
         string refundSeq = Seq(), result;
         main.YSTWeixinPay(Refund(refundSeq, PaidTrade(1000), 1000), out result);
-        string query = "<data><request_type>query_refund_request</request_type><account>shop1</account><ori_seq>" + refundSeq + "</ori_seq></data>";
-        Assert.Equal(1, main.YSTWeixinPay(query, out string queried));
+        Assert.Equal(1, main.YSTWeixinPay(Query("query_refund_request", refundSeq), out string queried));
         Assert.Equal(Node(result, "refund_seq"), Node(queried, "refund_seq"));
         Assert.True(main.isSuccess(queried));
     }
@@ -133,8 +136,7 @@ public class YSTMainTests
         Assert.Equal("W", Node(result, "status"));
         Assert.False(main.isSuccess(result));
 
-        string query = "<data><request_type>unitive_native_query_pay_request</request_type><account>shop1</account><ori_seq>" + reqSeq + "</ori_seq></data>";
-        Assert.True(main.isSuccess(main.YSTUnitivePay(query)));
+        Assert.True(main.isSuccess(main.YSTUnitivePay(Query("unitive_native_query_pay_request", reqSeq))));
     }
 
     [Fact]
@@ -194,7 +196,7 @@ public class YSTMainTests
     {
         string reqSeq = Seq();
         main.YSTWeixinPay1(Pay("scan_pay_request", reqSeq, 1500));
-        string result = main.YSTWeixinPay1("<data><request_type>query_pay_request</request_type><account>shop1</account><ori_seq>" + reqSeq + "</ori_seq></data>");
+        string result = main.YSTWeixinPay1(Query("query_pay_request", reqSeq));
         QuerypayResponse response = XmlSerializerUtils.Deserialize<QuerypayResponse>(typeof(QuerypayResponse), result);
         Assert.Equal("1500", response.TotalFee);
         Assert.Equal("S", response.Status);
