@@ -5,6 +5,7 @@ using com.sprite.fenrelio.oxm;
 using System;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using belmerio.sprite.fenrelio.data;
 
@@ -22,7 +23,7 @@ namespace com.sprite.fenrelio
         {
             try
             {
-                LogHelper.Info(typeof(YSTMain), "收到请求数据：" + postXml);
+                LogHelper.Info(typeof(YSTMain), "收到请求数据：" + Regex.Replace(postXml ?? "", "<password>.*?</password>", "<password>******</password>", RegexOptions.Singleline));
                 if (StringUtils.isBlank(postXml))
                 {
                     StringUtils.putResult(ret, "E00000", "传入数据为空");

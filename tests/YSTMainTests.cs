@@ -169,9 +169,10 @@ public class YSTMainTests
         string logPath = Path.Combine(Path.GetTempPath(), Seq());
         ClientData.NewBuilder(Url, DataHelper.EncodePrivateKey(Key)).SetPassword("123456").SetLogPath(logPath).SetPrintLog(true).build();
         string reqSeq = Seq();
-        Assert.True(main.isSuccess(main.YSTWeixinPay1(Pay("scan_pay_request", reqSeq, 100))));
+        Assert.True(main.isSuccess(main.YSTWeixinPay1(Pay("scan_pay_request", reqSeq, 100).Replace("</account>", "</account><password>123456</password>"))));
         string log = File.ReadAllText(Path.Combine(logPath, DateTime.Now.ToString("yyyy-MM-dd") + ".log"));
         Assert.Contains("<req_seq>" + reqSeq + "</req_seq>", log);
+        Assert.DoesNotContain("<password>123456", log);
         Directory.Delete(logPath, true);
 
         // a key that the server does not know: the server refuses the request outright
