@@ -207,6 +207,7 @@ public class YSTMainTests
         Assert.Equal(0, XmlHelper.GetIntNode("pay_time", result));
         Assert.Equal(15.5, XmlHelper.GetDoubleNode("fee", "<fee>15.5</fee>"));
         Assert.Equal(new object[] { "1", "2" }, XmlHelper.GetXMLNodes("v", "<a><v>1</v><v>2</v></a>").ToArray());
+        Assert.Equal(new object[] { "1" }, XmlHelper.GetXMLNodes("v", "<a><v>1</v><v>2</a>").ToArray());
         Assert.Throws<ClientException>(() => XmlSerializerUtils.Deserialize<QuerypayResponse>(typeof(QuerypayResponse), "<data>"));
     }
 

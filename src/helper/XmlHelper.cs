@@ -42,7 +42,7 @@ namespace com.sprite.fenrelio.helper
                     String ss = xmlcontent.Substring(iBeginPos, iEndPos - iBeginPos);
                     retStrArray.Add(ss);
                 }
-                iBeginPos = xmlcontent.IndexOf(sBeginString, iEndPos + 1);
+                iBeginPos = iEndPos < 0 ? -1 : xmlcontent.IndexOf(sBeginString, iEndPos + 1);
             }
             return retStrArray;
         }
