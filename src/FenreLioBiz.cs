@@ -152,7 +152,17 @@ namespace com.sprite.fenrelio
                     {
                         LogHelper.Debug(typeof(FenreLioBiz), "支付自动查询第" + (i + 1) + "次");
                         qryReq.RequestSequence = DataHelper.GenRnd20LenStr();
-                        int retry = retryScanPay(context.Type, qryReq, ret);
+                        int retry;
+                        try
+                        {
+                            retry = retryScanPay(context.Type, qryReq, ret);
+                        }
+                        catch (ClientException e) when (e.Code() == ClientException.NETWORK_EXCEPTION)
+                        {
+                            //查询也超时，继续查询
+                            LogHelper.Error(typeof(FenreLioBiz), e);
+                            retry = 2;
+                        }
                         if (retry != 2)
                         {
                             //明确返回支付结果，则退出
@@ -303,7 +313,17 @@ namespace com.sprite.fenrelio
                     {
                         LogHelper.Debug(typeof(FenreLioBiz), "退款自动查询第" + (i + 1) + "次");
                         qryReq.RequestSequence = DataHelper.GenRnd20LenStr();
-                        int retry = retryRefund(context.Type, qryReq, ret);
+                        int retry;
+                        try
+                        {
+                            retry = retryRefund(context.Type, qryReq, ret);
+                        }
+                        catch (ClientException e) when (e.Code() == ClientException.NETWORK_EXCEPTION)
+                        {
+                            //查询也超时，继续查询
+                            LogHelper.Error(typeof(FenreLioBiz), e);
+                            retry = 2;
+                        }
                         if (retry != 2)
                         {
                             return retry;

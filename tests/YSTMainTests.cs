@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using com.sprite.fenrelio;
 using com.sprite.fenrelio.data;
 using com.sprite.fenrelio.helper;
@@ -19,14 +21,42 @@ public class YSTMainTests
     static readonly string Url = StartServer();
     readonly YSTMain main = new YSTMain();
 
-    static string StartServer()
+    static int FreePort()
     {
         var probe = new TcpListener(IPAddress.Loopback, 0);
         probe.Start();
         int port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
+        return port;
+    }
+
+    static string StartServer()
+    {
+        int port = FreePort();
         new stubs.PayServer(Key, new Dictionary<string, string> { { "shop1", "123456" } }).Start(port);
         return "http://127.0.0.1:" + port + "/";
+    }
+
+    // a link to the stand-in that never answers its second request: that query times out
+    static string LinkLosingSecondRequest()
+    {
+        string link = "http://127.0.0.1:" + FreePort() + "/";
+        var listener = new HttpListener();
+        listener.Prefixes.Add(link);
+        listener.Start();
+        new Thread(() =>
+        {
+            for (int n = 1; ; n++)
+            {
+                HttpListenerContext c = listener.GetContext();
+                if (n == 2) continue;
+                string body = new StreamReader(c.Request.InputStream).ReadToEnd();
+                byte[] answer = Encoding.UTF8.GetBytes(new WebClient().UploadString(Url + c.Request.Url.AbsolutePath.TrimStart('/'), body));
+                c.Response.OutputStream.Write(answer, 0, answer.Length);
+                c.Response.Close();
+            }
+        }) { IsBackground = true }.Start();
+        return link;
     }
 
     public YSTMainTests()
@@ -87,6 +117,13 @@ public class YSTMainTests
         Assert.Equal("alipay_query_pay_response", Node(result, "response_type"));
         Assert.Equal("S", Node(result, "status"));
 
+        // a query that is lost does not end the queries: the next one finds the payment paid
+        ClientData.Instance.SERVER_URL = LinkLosingSecondRequest();
+        ClientData.Instance.RETRY_DELAY = 0;
+        ClientData.Instance.TIMEOUT = 1000;
+        Assert.Equal(1, main.YSTWeixinPay(Pay("scan_pay_request", Seq(), 250000), out result));
+        Assert.Equal("S", Node(result, "status"));
+
         ClientData.Instance.RETRY = 0;
         Assert.Equal(0, main.YSTWeixinPay(Pay("scan_pay_request", Seq(), 250000), out result));
         Assert.Equal("<data><code>E00000</code><msg>用户超时未支付</msg></data>", result);
@@ -115,6 +152,13 @@ public class YSTMainTests
         Assert.Equal(0, main.YSTWeixinPay(Refund(Seq(), transSeq, 701), out result));
         Assert.Equal("N", Node(result, "result"));
         Assert.False(main.isSuccess(result));
+
+        // a refund query that is lost does not end the queries
+        ClientData.Instance.SERVER_URL = LinkLosingSecondRequest();
+        ClientData.Instance.RETRY_DELAY = 0;
+        ClientData.Instance.TIMEOUT = 1000;
+        Assert.Equal(1, main.YSTWeixinPay(Refund(Seq(), transSeq, 200), out result));
+        Assert.Equal("S", Node(result, "status"));
     }
 
     [Fact]

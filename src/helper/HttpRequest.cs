@@ -71,7 +71,7 @@ namespace com.sprite.fenrelio.helper
             {
                 Console.WriteLine(e);
                 LogHelper.Error(typeof(HttpRequest), e);
-                throw new ClientException(ClientException.NETWORK_EXCEPTION);
+                throw e as ClientException ?? new ClientException(ClientException.NETWORK_EXCEPTION);
             }
             return responseContent;
         }
