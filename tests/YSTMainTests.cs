@@ -138,6 +138,15 @@ public class YSTMainTests
         Assert.Equal(Node(result, "trans_seq"), Node(queried, "trans_seq"));
         Assert.Equal("1200", Node(queried, "total_fee"));
         Assert.True(main.isSuccess(queried));
+
+        // the req_seq of the library's queries: two made at one instant differ
+        var barrier = new Barrier(2);
+        string[] mine = new string[200], other = new string[200];
+        var thread = new Thread(() => { for (int i = 0; i < other.Length; i++) { barrier.SignalAndWait(); other[i] = DataHelper.GenRnd20LenStr(); } });
+        thread.Start();
+        for (int i = 0; i < mine.Length; i++) { barrier.SignalAndWait(); mine[i] = DataHelper.GenRnd20LenStr(); }
+        thread.Join();
+        for (int i = 0; i < mine.Length; i++) Assert.NotEqual(mine[i], other[i]);
     }
 
     [Fact]

@@ -65,14 +65,14 @@ namespace com.sprite.fenrelio.helper
         {
             Guid g = Guid.NewGuid();     //创建一个GUID对象
             byte[] bytes = g.ToByteArray();
-            uint hashpre = bytes[0];
+            uint hashpre = BitConverter.ToUInt32(bytes, 0);
             UInt64 date = (UInt64)DateTime.Now.ToBinary();
             int newSeed = (int)hashpre + (int)date;
             Random ro = new Random(newSeed);
             ro.Next(); ro.Next();
             DateTime db = DateTime.Now;
             db = db.AddYears(-1970);
-            date =(UInt64) db.ToBinary();
+            date =(UInt64) (db.Ticks / TimeSpan.TicksPerSecond);
             string Rnd20LenStr = date + ro.Next().ToString() + ro.Next().ToString() + "123456";
             return Rnd20LenStr.Substring(0, 20);
         }
