@@ -133,15 +133,15 @@ namespace com.sprite.fenrelio
                 {
                     //支付交易超时，重试
                     QuerypayRequest qryReq = new QuerypayRequest();
-                    if (context.Type == 1)
+                    if (context.Type == SERVER.WXPAY)
                     {
                         qryReq.RequestType = "query_pay_request";
                     }
-                    else if (context.Type == 2)
+                    else if (context.Type == SERVER.ALIPAY)
                     {
                         qryReq.RequestType = "alipay_query_pay_request";
                     }
-                    else if (context.Type == 10)
+                    else if (context.Type == SERVER.UNITIVE)
                     {
                         qryReq.RequestType = "unitive_query_pay_request";
                     }
@@ -294,15 +294,15 @@ namespace com.sprite.fenrelio
                 {
                     //退款交易超时，重试
                     QueryRefundRequest qryReq = new QueryRefundRequest();
-                    if (context.Type == 1)
+                    if (context.Type == SERVER.WXPAY)
                     {
                         qryReq.RequestType = "query_refund_request";
                     }
-                    else if (context.Type == 2)
+                    else if (context.Type == SERVER.ALIPAY)
                     {
                         qryReq.RequestType = "alipay_query_refund_request";
                     }
-                    else if (context.Type == 10)
+                    else if (context.Type == SERVER.UNITIVE)
                     {
                         qryReq.RequestType = "unitive_query_refund_request";
                     }

@@ -58,7 +58,7 @@ namespace com.sprite.fenrelio.helper
              catch (Exception ex)
              {
                  LogHelper.Error(typeof(AESHelper), ex);
-                 throw new ClientException(1, "客户端配置错误,请重新安装客户端.");
+                 throw new ClientException(ClientException.CONFIG_EXCEPTION, "客户端配置错误,请重新安装客户端.");
              }
              return cipherText;
          }
@@ -87,7 +87,7 @@ namespace com.sprite.fenrelio.helper
              catch (Exception ex)
              {
                  LogHelper.Error(typeof(AESHelper), ex);
-                 throw new ClientException(1, "客户端配置错误,请重新安装客户端.");
+                 throw new ClientException(ClientException.CONFIG_EXCEPTION, "客户端配置错误,请重新安装客户端.");
              }
              return plainText;
          }
