@@ -55,7 +55,7 @@ namespace com.sprite.fenrelio
         public string YSTWeixinPay1(string postXml)
         {
             StringBuilder result1 = new StringBuilder();
-            int hr = FenreLioBiz.FenreLioAPI(SERVER.WXPAY, postXml, result1);
+            FenreLioBiz.FenreLioAPI(SERVER.WXPAY, postXml, result1);
             return result1.ToString();
         }
 
@@ -79,7 +79,7 @@ namespace com.sprite.fenrelio
         public string YSTAliPay1(string postXml)
         {
             StringBuilder result1 = new StringBuilder();
-            int hr = FenreLioBiz.FenreLioAPI(SERVER.ALIPAY, postXml, result1);
+            FenreLioBiz.FenreLioAPI(SERVER.ALIPAY, postXml, result1);
             return result1.ToString();
         }
 
@@ -104,7 +104,7 @@ namespace com.sprite.fenrelio
         public string YSTUnitivePay(string postXml)
         {
             StringBuilder result1 = new StringBuilder();
-            int hr = FenreLioBiz.FenreLioAPI(SERVER.UNITIVE, postXml, result1);
+            FenreLioBiz.FenreLioAPI(SERVER.UNITIVE, postXml, result1);
             return result1.ToString();
         }
 

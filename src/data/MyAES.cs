@@ -81,7 +81,6 @@ namespace com.sprite.fenrelio.data
                         cs.Write(bplainStr, 0, bplainStr.Length);
                         cs.FlushFinalBlock();
                         EncryptStr = Convert.ToBase64String(ms.ToArray());
-                        byte[] v = ms.ToArray();
                     }
                 }
             }

@@ -14,7 +14,7 @@ namespace com.sprite.fenrelio.helper
         public static string EncodePrivateKey(String privateKey)
         {
             uint seed = (uint)((1234567 + DateTime.Now.ToBinary()) % 100000) % 100000;
-            int secureSign = (int)(seed % (int) 100000);
+            int secureSign = (int)(seed % 100000);
             String str = Guid.NewGuid().ToString().Replace('{', '2').Replace('}', '6').Replace('-', '3');
             str = str.Substring(1, secureSign / 1000 % 10);
             byte[] by = UTF8Encoding.UTF8.GetBytes(secureSign.ToString("D5") + str + privateKey);

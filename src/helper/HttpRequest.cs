@@ -62,8 +62,7 @@ namespace com.sprite.fenrelio.helper
                     throw new ClientException(ClientException.SIGNATURE_EXCEPTION);
                 }
                 AESHelper aesDecrypt = AESHelper.GetDecryptHelper(dsn);
-                string de = aesDecrypt.AESDecrypt(xmldata);
-                responseContent = de.Replace("&lt;", "<").Replace("&gt;", ">");
+                responseContent = aesDecrypt.AESDecrypt(xmldata).Replace("&lt;", "<").Replace("&gt;", ">");
                 LogHelper.Debug(typeof(HttpRequest), "明文Response:" + responseContent);
 
             }
