@@ -19,8 +19,8 @@ namespace com.sprite.fenrelio
         /// <param name="xml">支付之后返回的字符串</param>
         public bool isSuccess(String xml)
         {
-            string result0 = StringUtils.extractXmlNode(xml,"result");
-            if (StringUtils.equals(result0, "N"))
+            string result = StringUtils.extractXmlNode(xml,"result");
+            if (StringUtils.equals(result, "N"))
             {
                 return false;
             }
@@ -42,9 +42,9 @@ namespace com.sprite.fenrelio
         /// <returns>0 正确返回 ，非0都是错误的返回</returns>
         public int YSTWeixinPay(string postXml, out string result)
         {
-            StringBuilder result1 = new StringBuilder();
-            int hr = FenreLioBiz.FenreLioAPI(SERVER.WXPAY, postXml, result1);
-            result = result1.ToString();
+            StringBuilder resultBuilder = new StringBuilder();
+            int hr = FenreLioBiz.FenreLioAPI(SERVER.WXPAY, postXml, resultBuilder);
+            result = resultBuilder.ToString();
             return hr;
         }
         
@@ -54,9 +54,9 @@ namespace com.sprite.fenrelio
         /// <returns>返回的结果xml，具体格式在提供的文档里有详细说明</returns>
         public string YSTWeixinPay1(string postXml)
         {
-            StringBuilder result1 = new StringBuilder();
-            FenreLioBiz.FenreLioAPI(SERVER.WXPAY, postXml, result1);
-            return result1.ToString();
+            StringBuilder resultBuilder = new StringBuilder();
+            FenreLioBiz.FenreLioAPI(SERVER.WXPAY, postXml, resultBuilder);
+            return resultBuilder.ToString();
         }
 
         /// <summary>支付平台的支付宝支付使用的API,参数是一个xml格式的数据包
@@ -66,9 +66,9 @@ namespace com.sprite.fenrelio
         /// <returns>0 正确返回 ，非0都是错误的返回</returns>
         public int YSTAliPay(string postXml, out string result)
         {
-            StringBuilder result1 = new StringBuilder();
-            int hr = FenreLioBiz.FenreLioAPI(SERVER.ALIPAY, postXml, result1);
-            result = result1.ToString();
+            StringBuilder resultBuilder = new StringBuilder();
+            int hr = FenreLioBiz.FenreLioAPI(SERVER.ALIPAY, postXml, resultBuilder);
+            result = resultBuilder.ToString();
             return hr;
         }
 
@@ -78,9 +78,9 @@ namespace com.sprite.fenrelio
         /// <returns>返回的结果xml，具体格式在提供的文档里有详细说明</returns>
         public string YSTAliPay1(string postXml)
         {
-            StringBuilder result1 = new StringBuilder();
-            FenreLioBiz.FenreLioAPI(SERVER.ALIPAY, postXml, result1);
-            return result1.ToString();
+            StringBuilder resultBuilder = new StringBuilder();
+            FenreLioBiz.FenreLioAPI(SERVER.ALIPAY, postXml, resultBuilder);
+            return resultBuilder.ToString();
         }
 
         /// <summary>支付平台的条码自动支付使用的API,参数是一个xml格式的数据包
@@ -90,9 +90,9 @@ namespace com.sprite.fenrelio
         /// <returns>0 正确返回 ，非0都是错误的返回</returns>
         public int YSTUnitivePay(string postXml, out string result)
         {
-            StringBuilder result1 = new StringBuilder();
-            int hr = FenreLioBiz.FenreLioAPI(SERVER.UNITIVE, postXml, result1);
-            result = result1.ToString();
+            StringBuilder resultBuilder = new StringBuilder();
+            int hr = FenreLioBiz.FenreLioAPI(SERVER.UNITIVE, postXml, resultBuilder);
+            result = resultBuilder.ToString();
             return hr;
         }
 
@@ -103,9 +103,9 @@ namespace com.sprite.fenrelio
         /// <returns>返回的结果xml，具体格式在提供的文档里有详细说明</returns>
         public string YSTUnitivePay(string postXml)
         {
-            StringBuilder result1 = new StringBuilder();
-            FenreLioBiz.FenreLioAPI(SERVER.UNITIVE, postXml, result1);
-            return result1.ToString();
+            StringBuilder resultBuilder = new StringBuilder();
+            FenreLioBiz.FenreLioAPI(SERVER.UNITIVE, postXml, resultBuilder);
+            return resultBuilder.ToString();
         }
 
         /// <summary>

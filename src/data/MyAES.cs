@@ -27,8 +27,8 @@ namespace com.sprite.fenrelio.data
 
        private static string AESEncryptString2(string src)
         {
-            byte[] ah = Encoding.UTF8.GetBytes(Key);
-            byte[] aiv = Encoding.UTF8.GetBytes(IV);
+            byte[] keyArray = Encoding.UTF8.GetBytes(Key);
+            byte[] ivArray = Encoding.UTF8.GetBytes(IV);
             byte[] bmsg = Encoding.UTF8.GetBytes(src);
             int paddingBytes = (bmsg.Length+15) / 16*16;
             byte[] btmp = new byte[paddingBytes];
@@ -42,7 +42,7 @@ namespace com.sprite.fenrelio.data
                 {
                     using (MemoryStream ms = new MemoryStream())
                     {
-                        using (CryptoStream cs = new CryptoStream(ms, rm.CreateEncryptor(ah, aiv), CryptoStreamMode.Write))
+                        using (CryptoStream cs = new CryptoStream(ms, rm.CreateEncryptor(keyArray, ivArray), CryptoStreamMode.Write))
                         {
                             {
                                 cs.Write(btmp, k * 16, 16);
@@ -67,15 +67,15 @@ namespace com.sprite.fenrelio.data
 
         public static string AESEncrypt(string plainStr)
         {
-            byte[] ah = Encoding.UTF8.GetBytes(Key);
-            byte[] aiv = Encoding.UTF8.GetBytes(IV);
+            byte[] keyArray = Encoding.UTF8.GetBytes(Key);
+            byte[] ivArray = Encoding.UTF8.GetBytes(IV);
             string EncryptStr = "";
             Rijndael rm = Rijndael.Create();
             try
             {
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    using (CryptoStream cs = new CryptoStream(ms, rm.CreateEncryptor(ah, aiv), CryptoStreamMode.Write))
+                    using (CryptoStream cs = new CryptoStream(ms, rm.CreateEncryptor(keyArray, ivArray), CryptoStreamMode.Write))
                     {
                         byte[] bplainStr = Encoding.UTF8.GetBytes(plainStr);
                         cs.Write(bplainStr, 0, bplainStr.Length);
@@ -103,8 +103,8 @@ namespace com.sprite.fenrelio.data
 
         public static string AESDecrypt(string encryptStr)
         {
-            byte[] ah = Encoding.UTF8.GetBytes(Key);
-            byte[] aiv = Encoding.UTF8.GetBytes(IV);
+            byte[] keyArray = Encoding.UTF8.GetBytes(Key);
+            byte[] ivArray = Encoding.UTF8.GetBytes(IV);
             byte[] encryptBytes = Convert.FromBase64String(encryptStr);
             string plainStr = null;
             Rijndael rm = Rijndael.Create();
@@ -112,7 +112,7 @@ namespace com.sprite.fenrelio.data
             {
                 using (MemoryStream ms = new MemoryStream())
                 {
-                    using (CryptoStream cs = new CryptoStream(ms, rm.CreateDecryptor(ah, aiv), CryptoStreamMode.Write))
+                    using (CryptoStream cs = new CryptoStream(ms, rm.CreateDecryptor(keyArray, ivArray), CryptoStreamMode.Write))
                     {
                         cs.Write(encryptBytes, 0, encryptBytes.Length);
                         cs.FlushFinalBlock();

@@ -43,17 +43,17 @@ namespace com.sprite.fenrelio.helper
              byte[] toEncryptArray = Encoding.UTF8.GetBytes(plainStr);
              try
              {
-                 var rDel = new RijndaelManaged
+                 var rijndael = new RijndaelManaged
                  {
                      Key = keyArray,
                      IV = ivArray,
                      Mode = CipherMode.CBC,
                      Padding = PaddingMode.Zeros
                  };
-                 ICryptoTransform cTransform = rDel.CreateEncryptor();
+                 ICryptoTransform cTransform = rijndael.CreateEncryptor();
                  byte[] resultArray = cTransform.TransformFinalBlock(toEncryptArray, 0, toEncryptArray.Length);
                  cipherText = Convert.ToBase64String(resultArray, 0, resultArray.Length);
-                 rDel.Clear();
+                 rijndael.Clear();
              }
              catch (Exception ex)
              {
@@ -72,17 +72,17 @@ namespace com.sprite.fenrelio.helper
              byte[] cipherTextArray = Convert.FromBase64String(encryptStr);
              try
              {
-                 var rDel = new RijndaelManaged
+                 var rijndael = new RijndaelManaged
                  {
                      Key = keyArray,
                      IV = ivArray,
                      Mode = CipherMode.CBC,
                      Padding = PaddingMode.Zeros
                  };
-                 ICryptoTransform cTransform = rDel.CreateDecryptor();
+                 ICryptoTransform cTransform = rijndael.CreateDecryptor();
                  byte[] resultArray = cTransform.TransformFinalBlock(cipherTextArray, 0, cipherTextArray.Length);
                  plainText = UTF8Encoding.UTF8.GetString(resultArray).Trim(new char[] { '\0' });
-                 rDel.Clear();
+                 rijndael.Clear();
              }
              catch (Exception ex)
              {

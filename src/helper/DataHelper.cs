@@ -21,12 +21,12 @@ namespace com.sprite.fenrelio.helper
             return Convert.ToBase64String(by);
         }
 
-        public static string DecodePrivateKey(String scurePrivateKey)
+        public static string DecodePrivateKey(String securePrivateKey)
         {
             string ret_sk = "";
             try
             {
-                byte[] by = Convert.FromBase64String(scurePrivateKey);
+                byte[] by = Convert.FromBase64String(securePrivateKey);
                 String sk_secur = Encoding.UTF8.GetString(by);
                 int secure_len = sk_secur[1] - '0';
                 ret_sk = sk_secur.Substring(5 + secure_len);
@@ -68,12 +68,12 @@ namespace com.sprite.fenrelio.helper
             uint hashpre = BitConverter.ToUInt32(bytes, 0);
             UInt64 date = (UInt64)DateTime.Now.ToBinary();
             int newSeed = (int)hashpre + (int)date;
-            Random ro = new Random(newSeed);
-            ro.Next(); ro.Next();
+            Random random = new Random(newSeed);
+            random.Next(); random.Next();
             DateTime db = DateTime.Now;
             db = db.AddYears(-1970);
             date =(UInt64) (db.Ticks / TimeSpan.TicksPerSecond);
-            string Rnd20LenStr = date + ro.Next().ToString() + ro.Next().ToString() + "123456";
+            string Rnd20LenStr = date + random.Next().ToString() + random.Next().ToString() + "123456";
             return Rnd20LenStr.Substring(0, 20);
         }
 

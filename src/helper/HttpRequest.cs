@@ -61,8 +61,8 @@ namespace com.sprite.fenrelio.helper
                 {
                     throw new ClientException(ClientException.SIGNATURE_EXCEPTION);
                 }
-                AESHelper aesDecrypt = AESHelper.GetDecryptHelper(dsn);
-                responseContent = aesDecrypt.AESDecrypt(xmldata).Replace("&lt;", "<").Replace("&gt;", ">");
+                AESHelper aesHelper = AESHelper.GetDecryptHelper(dsn);
+                responseContent = aesHelper.AESDecrypt(xmldata).Replace("&lt;", "<").Replace("&gt;", ">");
                 LogHelper.Debug(typeof(HttpRequest), "明文Response:" + responseContent);
 
             }

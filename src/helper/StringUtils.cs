@@ -36,9 +36,9 @@ namespace com.sprite.fenrelio.helper
             }
         }
 
-        public static Boolean equalsWithAny(String str1, params String[] prams)
+        public static Boolean equalsWithAny(String str1, params String[] values)
         {
-            foreach (String param in prams)
+            foreach (String param in values)
             {
                 if (equals(str1, param))
                 {

@@ -20,8 +20,8 @@ namespace com.sprite.fenrelio.oxm
             ns.Add("", "");
             using (XmlWriter xw = XmlWriter.Create(sb, settings))
             {
-                XmlSerializer xz =new XmlSerializer(t.GetType());
-                xz.Serialize(xw, t, ns);
+                XmlSerializer serializer =new XmlSerializer(t.GetType());
+                serializer.Serialize(xw, t, ns);
                 return sb.ToString();
             }
 
@@ -31,7 +31,7 @@ namespace com.sprite.fenrelio.oxm
         {
             using (StringReader sr = new StringReader(xml))
             {
-                XmlSerializer xz =new XmlSerializer(type);
+                XmlSerializer serializer =new XmlSerializer(type);
                 try
                 {
                     XmlReaderSettings readerSettings = new XmlReaderSettings();
@@ -39,7 +39,7 @@ namespace com.sprite.fenrelio.oxm
                     readerSettings.XmlResolver = null;
                     using (XmlReader xr = XmlReader.Create(sr, readerSettings))
                     {
-                        return (T)xz.Deserialize(xr);
+                        return (T)serializer.Deserialize(xr);
                     }
                 }
                 catch(Exception ex)
